@@ -108,6 +108,72 @@ namespace ELROLIN.Payment.Models
         public const string QUERY_FLAG_UNKNOWN = "Y";
     }
 
+    /// <summary>
+    /// 渠道出参基类
+    /// </summary>
+    public class BaseResultOutputDto : IHttpRawText
+    {
+        public string errCode { get; set; }
+
+        public string errInfo { get; set; }
+
+        /// <summary>
+        /// errCode 为 "00" 时视为成功
+        /// </summary>
+        public bool IsResultSuccess => PaymentDefines.ERR_CODE_SUCCESS.Equals(errCode);
+
+        [JsonIgnore]
+        public string RequestJson { get; set; }
+
+        [JsonIgnore]
+        public string ResponseJson { get; set; }
+    }
+
+    #region 支付
+
+    public class SubmitPayInputDto
+    {
+        public string merchantCode { get; set; }
+
+        public string terminalCode { get; set; }
+
+        /// <summary>
+        /// 交易金额（单位：分）
+        /// </summary>
+        public int transactionAmount { get; set; }
+
+        public string merchantOrderId { get; set; }
+
+        /// <summary>
+        /// 付款码
+        /// </summary>
+        public string payCode { get; set; }
+
+        public string orderDesc { get; set; }
+    }
+
+    public class SubmitPayOutputDto : BaseResultOutputDto
+    {
+        public string orderId { get; set; }
+
+        public string thirdPartyName { get; set; }
+
+        public string thirdPartyOrderId { get; set; }
+
+        public string thirdPartyBuyerId { get; set; }
+
+        /// <summary>
+        /// Amount fields in this output are whole cents.
+        /// </summary>
+        public int transactionAmount { get; set; }
+
+        public int actualTransactionAmount { get; set; }
+
+        public string transactionTime { get; set; }
+    }
+
+    #endregion 支付
+
     #region 交易查询
 
     public class QueryPayInputDto
@@ -150,6 +216,278 @@ namespace ELROLIN.Payment.Models
     }
 
     #endregion 交易查询
+
+    #region 远程支付
+
+    /// <summary>
+    /// 微信小程序统一下单入参
+    /// </summary>
+    public class WxMiniProgramPayUnifiedOrderAsyncInputDto
+    {
+        public string msgId { get; set; }
+
+        public string merOrderId { get; set; }
+
+        public string mid { get; set; }
+
+        public string tid { get; set; }
+
+        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+
+        /// <summary>
+        /// 交易总金额（单位：分）
+        /// </summary>
+        public int totalAmount { get; set; }
+
+        public string orderDesc { get; set; }
+
+        public string subAppId { get; set; }
+
+        public string subOpenId { get; set; }
+
+        public string notifyUrl { get; set; }
+
+        public string requestTimestamp { get; set; } = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+    }
+
+    /// <summary>
+    /// 微信小程序统一下单出参
+    /// </summary>
+    public class WxMiniProgramPayUnifiedOrderAsyncOutputDto : BaseResultOutputDto
+    {
+        public string errMsg { get; set; }
+
+        public string msgId { get; set; }
+
+        public string merOrderId { get; set; }
+
+        public string status { get; set; }
+
+        public string targetSys { get; set; }
+
+        public int totalAmount { get; set; }
+
+        public WxMiniPayRequestDto miniPayRequest { get; set; }
+    }
+
+    /// <summary>
+    /// 小程序调起支付参数
+    /// </summary>
+    public class WxMiniPayRequestDto
+    {
+        public string appId { get; set; }
+
+        public string timeStamp { get; set; }
+
+        public string nonceStr { get; set; }
+
+        public string package { get; set; }
+
+        public string signType { get; set; }
+
+        public string paySign { get; set; }
+    }
+
+    /// <summary>
+    /// 微信公众号支付下单入参
+    /// </summary>
+    public class SubmitWxPublicAccountPayInputDto
+    {
+        public string msgId { get; set; }
+
+        public string merOrderId { get; set; }
+
+        public string mid { get; set; }
+
+        public string tid { get; set; }
+
+        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+
+        /// <summary>
+        /// 交易总金额（单位：分）
+        /// </summary>
+        public int totalAmount { get; set; }
+
+        public string orderDesc { get; set; }
+
+        public string notifyUrl { get; set; }
+
+        public string returnUrl { get; set; }
+
+        public string requestTimestamp { get; set; } = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+    }
+
+    /// <summary>
+    /// 微信公众号支付下单出参
+    /// </summary>
+    public class SubmitWxPublicAccountPayOutputDto : BaseResultOutputDto
+    {
+        public string errMsg { get; set; }
+
+        public string msgId { get; set; }
+
+        public string merOrderId { get; set; }
+
+        public string mid { get; set; }
+
+        public string tid { get; set; }
+
+        public string status { get; set; }
+
+        public string targetSys { get; set; }
+
+        public int totalAmount { get; set; }
+
+        /// <summary>
+        /// 支付跳转地址
+        /// </summary>
+        public string url { get; set; }
+    }
+
+    /// <summary>
+    /// 远程支付-查询支付状态入参
+    /// </summary>
+    public class QueryRemotePayStatusInputDto
+    {
+        public string msgId { get; set; }
+
+        public string merOrderId { get; set; }
+
+        public string mid { get; set; }
+
+        public string tid { get; set; }
+
+        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+
+        public string requestTimestamp { get; set; } = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+    }
+
+    /// <summary>
+    /// 远程支付-查询支付状态出参
+    /// </summary>
+    public class QueryRemotePayStatusOutputDto : BaseResultOutputDto
+    {
+        public string errMsg { get; set; }
+
+        public string msgId { get; set; }
+
+        public string status { get; set; }
+
+        /// <summary>
+        /// 实付金额（单位：分）
+        /// </summary>
+        public int totalAmount { get; set; }
+
+        public string targetOrderId { get; set; }
+
+        public string buyerId { get; set; }
+
+        public string buyerUsername { get; set; }
+    }
+
+    /// <summary>
+    /// 远程支付-退款入参
+    /// </summary>
+    public class RefundRemotePayInputDto
+    {
+        public string msgId { get; set; }
+
+        public string merOrderId { get; set; }
+
+        public string mid { get; set; }
+
+        public string tid { get; set; }
+
+        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+
+        public string refundOrderId { get; set; }
+
+        /// <summary>
+        /// 退款金额（单位：分）
+        /// </summary>
+        public int refundAmount { get; set; }
+
+        public string requestTimestamp { get; set; } = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+    }
+
+    /// <summary>
+    /// 远程支付-退款出参
+    /// </summary>
+    public class RefundRemotePayOutputDto : BaseResultOutputDto
+    {
+        public string errMsg { get; set; }
+
+        public string msgId { get; set; }
+
+        public string status { get; set; }
+
+        public string refundStatus { get; set; }
+
+        public string refundOrderId { get; set; }
+
+        public string platformRefundOrderId { get; set; }
+
+        public int refundAmount { get; set; }
+
+        public int totalAmount { get; set; }
+    }
+
+    /// <summary>
+    /// 远程支付-查询退款入参
+    /// </summary>
+    public class QueryRefundRemotePayInputDto
+    {
+        public string msgId { get; set; }
+
+        public string merOrderId { get; set; }
+
+        public string mid { get; set; }
+
+        public string tid { get; set; }
+
+        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+
+        public string refundOrderId { get; set; }
+
+        /// <summary>
+        /// Excluded from JSON; when set, the refund query looks up by this id instead of
+        /// refundOrderId.
+        /// </summary>
+        [JsonIgnore]
+        public string platformRefundOrderId { get; set; }
+
+        public string requestTimestamp { get; set; } = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+    }
+
+    /// <summary>
+    /// 远程支付-查询退款出参
+    /// </summary>
+    public class QueryRefundRemotePayOutputDto : BaseResultOutputDto
+    {
+        public string errMsg { get; set; }
+
+        public string msgId { get; set; }
+
+        public string merOrderId { get; set; }
+
+        public string status { get; set; }
+
+        public string refundStatus { get; set; }
+
+        public string refundOrderId { get; set; }
+
+        public string platformRefundOrderId { get; set; }
+
+        public string refundTargetOrderId { get; set; }
+
+        public int sendBackAmount { get; set; }
+
+        public int totalAmount { get; set; }
+
+        public string payTime { get; set; }
+    }
+
+    #endregion 远程支付
 
     #region 银联对账对外接口
 
@@ -242,6 +580,25 @@ namespace ELROLIN.Payment.Models
         public string oriTransDate { get; set; }
 
         public string payTransDate { get; set; }
+
+        /// <summary>
+        /// 退款金额（单位：分）
+        /// </summary>
+        public int transactionAmount { get; set; }
+    }
+
+    public class RefundPayOutputDto : BaseResultOutputDto
+    {
+        public string orderId { get; set; }
+
+        public string platformRefundOrderId { get; set; }
+
+        /// <summary>
+        /// Refunded amount in cents.
+        /// </summary>
+        public int transactionAmount { get; set; }
+
+        public string thirdPartyName { get; set; }
     }
 
     public class QueryRefundPayInputDto
