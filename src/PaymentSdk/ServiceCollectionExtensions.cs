@@ -16,8 +16,9 @@ public static class ServiceCollectionExtensions
         services.AddSingleton(options);
         services.AddSingleton<ISignatureService, SignatureService>();
         services.AddSingleton<ICallbackVerifier>(sp => new CallbackVerifier(sp.GetRequiredService<ISignatureService>()));
-        // Typed client: PaymentClient gets its HttpClient from the factory.
-        services.AddHttpClient<IPaymentClient, PaymentClient>();
+        // Typed client: PaymentClient gets its HttpClient from the factory, with the configured
+        // timeout.
+        services.AddHttpClient<IPaymentClient, PaymentClient>(client => client.Timeout = options.Timeout);
         return services;
     }
 
