@@ -23,6 +23,11 @@ namespace ELROLIN.Payment.PayChannel
         private const string CHANNEL_ERRINFO_ORDER_NOT_FOUND = "订单不存在";
 
         /// <summary>
+        /// 请求域名，默认为 HOST
+        /// </summary>
+        public string Host { get; set; } = HOST;
+
+        /// <summary>
         /// tokenResponse缓存
         /// </summary>
         static ConcurrentDictionary<string, TokenResponse> _dicTokenResponse = new ConcurrentDictionary<string, TokenResponse>();
@@ -122,7 +127,7 @@ namespace ELROLIN.Payment.PayChannel
         /// <returns></returns>
         private async Task<OUT> ExecutePostRequest<OUT>(string path, object inputDto)
         {
-            string url = HOST + path;
+            string url = Host + path;
             // Null properties are left out of the POST body, so unset optional fields are not sent
             // at all.
             string request = JsonConvert.SerializeObject(inputDto, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
@@ -167,7 +172,7 @@ namespace ELROLIN.Payment.PayChannel
 
         private string BuildGetUrl(string path, Dictionary<string, string> requestParamDic)
         {
-            string url = HOST + path;
+            string url = Host + path;
             var sb = new StringBuilder();
             foreach (var item in requestParamDic)
             {

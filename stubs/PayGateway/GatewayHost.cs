@@ -15,9 +15,11 @@ public static class GatewayHost
             ContentRootPath = AppContext.BaseDirectory,
         });
         builder.Services.AddSingleton<CopoteGateway>();
+        builder.Services.AddSingleton<ChinaUmsGateway>();
 
         var app = builder.Build();
         app.Services.GetRequiredService<CopoteGateway>().Map(app);
+        app.Services.GetRequiredService<ChinaUmsGateway>().Map(app);
         return app;
     }
 }
