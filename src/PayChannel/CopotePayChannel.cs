@@ -34,13 +34,18 @@ namespace ELROLIN.Payment.PayChannel
         private PaymentClient _client;
 
         /// <summary>
+        /// 支付网关地址，默认为 HOST；须在 InitApp 之前设置
+        /// </summary>
+        public string Host { get; set; } = HOST;
+
+        /// <summary>
         /// 初始化支付应用
         /// </summary>
         public void InitApp(string appId, string appKey)
         {
             var options = new PaymentOptions
             {
-                BaseUrl = HOST,
+                BaseUrl = Host,
                 ProgramId = appId,
                 AppKey = appKey
             };

@@ -40,6 +40,7 @@ public sealed class CopoteGateway
     private sealed class Refund
     {
         public string PlatRefundOrderId, RefundOrderId, Time;
+        public bool Refunding;
         public Order Order;
         public decimal Money;
     }
@@ -140,6 +141,9 @@ public sealed class CopoteGateway
                     return Success(("pay_status", "fail"), ("error_msg", "付款码为空"));
                 var code = F("auth_code");
                 var order = NewOrder(req, F("order_type") ?? (code[0] == '1' ? "weixin" : code[0] == '6' ? "unionpay" : "alipay"));
+                // Above this amount the buyer must confirm with a password: the order waits for the buyer.
+                if (order.Money > _config.GetValue("Copote:PasswordAbove", 1000m))
+                    return Success(("pay_status", "paying"), ("order_id", order.OrderId), ("out_trade_no", order.OutTradeNo), ("order_type", order.OrderType));
                 MarkPaid(order, "o" + Hash(code));
                 return Success(("pay_status", "success"), ("order_id", order.OrderId), ("out_trade_no", order.OutTradeNo),
                     ("order_type", order.OrderType), ("time_end", order.TimeEnd), ("transaction_id", order.TransactionId),
@@ -174,18 +178,20 @@ public sealed class CopoteGateway
                 var money = F("money") == null ? left : decimal.Parse(F("money"), CultureInfo.InvariantCulture);
                 if (money <= 0 || money > left)
                     return Fail("退款金额超过可退金额");
+                // Refunds to a UnionPay order go through the bank and stay in progress.
                 var refund = new Refund
                 {
                     PlatRefundOrderId = "RF" + Next(),
                     Order = order,
                     Money = money,
                     Time = Now(),
+                    Refunding = order.OrderType == "unionpay",
                 };
                 refund.RefundOrderId = F("refund_order_id") ?? refund.PlatRefundOrderId;
                 order.Refunds.Add(refund);
                 _refunds.Add(refund);
                 return Success(("plat_refund_order_id", refund.PlatRefundOrderId), ("refund_order_id", refund.RefundOrderId),
-                    ("order_id", order.OrderId), ("refund_status", "success"), ("refund_money", Amount(money)),
+                    ("order_id", order.OrderId), ("refund_status", refund.Refunding ? "processing" : "success"), ("refund_money", Amount(money)),
                     ("order_type", order.OrderType), ("refund_transaction_id", "T" + refund.PlatRefundOrderId));
             }
             case "queryRefundOrder":
@@ -284,7 +290,8 @@ public sealed class CopoteGateway
 
     private static JsonObject RefundInfo(Refund r) => Success(("plat_refund_order_id", r.PlatRefundOrderId),
         ("order_id", r.Order.OrderId), ("refund_order_id", r.RefundOrderId), ("refund_money", Amount(r.Money)),
-        ("refund_status", "1"), ("return_commission", "0.00"), ("refund_start_time", r.Time), ("refund_end_time", r.Time));
+        ("refund_status", r.Refunding ? "3" : "1"), ("return_commission", "0.00"), ("refund_start_time", r.Time),
+        ("refund_end_time", r.Refunding ? null : r.Time));
 
     private string Next() => DateTime.Now.ToString("yyyyMMdd") + Interlocked.Increment(ref _seq).ToString("D6");
 
