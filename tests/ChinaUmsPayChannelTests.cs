@@ -117,7 +117,7 @@ public class ChinaUmsPayChannelTests
             var altered = url.Replace(HttpUtility.UrlEncode("\"totalAmount\":100"), HttpUtility.UrlEncode("\"totalAmount\":1"));
             Assert.NotEqual(url, altered);
             Assert.Equal(401, (int)(await _gateway.Http.GetAsync(altered)).StatusCode);
-            var recorded = await _channel.QueryRemotePayStatusAsync(new QueryRemotePayStatusInputDto { mid = Mid, tid = Tid, merOrderId = id, instMid = PaymentDefines.REMOTE_PAY_INSTMID_H5 });
+            var recorded = await _channel.QueryRemotePayStatusAsync(new QueryRemotePayStatusInputDto { mid = Mid, tid = Tid, merOrderId = id });
             Assert.Equal("WAIT_BUYER_PAY", recorded.status);
         }
     }

@@ -232,7 +232,10 @@ namespace ELROLIN.Payment.Models
 
         public string tid { get; set; }
 
-        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+        /// <summary>
+        /// 固定为 "YUEDANDEFAULT"
+        /// </summary>
+        public string instMid => PaymentDefines.REMOTE_PAY_INSTMID_MP;
 
         /// <summary>
         /// 交易总金额（单位：分）
@@ -301,7 +304,10 @@ namespace ELROLIN.Payment.Models
 
         public string tid { get; set; }
 
-        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+        /// <summary>
+        /// 固定为 "YUEDANDEFAULT"
+        /// </summary>
+        public string instMid => PaymentDefines.REMOTE_PAY_INSTMID_MP;
 
         /// <summary>
         /// 交易总金额（单位：分）
@@ -357,7 +363,10 @@ namespace ELROLIN.Payment.Models
 
         public string tid { get; set; }
 
-        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+        /// <summary>
+        /// 固定为 "YUEDANDEFAULT"
+        /// </summary>
+        public string instMid => PaymentDefines.REMOTE_PAY_INSTMID_MP;
 
         public string requestTimestamp { get; set; } = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
     }
@@ -398,7 +407,10 @@ namespace ELROLIN.Payment.Models
 
         public string tid { get; set; }
 
-        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+        /// <summary>
+        /// 固定为 "YUEDANDEFAULT"
+        /// </summary>
+        public string instMid => PaymentDefines.REMOTE_PAY_INSTMID_MP;
 
         public string refundOrderId { get; set; }
 
@@ -445,7 +457,10 @@ namespace ELROLIN.Payment.Models
 
         public string tid { get; set; }
 
-        public string instMid { get; set; } = PaymentDefines.REMOTE_PAY_INSTMID_MP;
+        /// <summary>
+        /// 固定为 "YUEDANDEFAULT"
+        /// </summary>
+        public string instMid => PaymentDefines.REMOTE_PAY_INSTMID_MP;
 
         public string refundOrderId { get; set; }
 
