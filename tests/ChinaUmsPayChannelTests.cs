@@ -1,3 +1,4 @@
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
@@ -52,6 +53,18 @@ public class ChinaUmsPayChannelTests
         Assert.Equal("ER", first.errCode);
         Assert.Equal("ER", second.errCode);
         Assert.Equal(issued + 1, book.TokensIssued);
+
+        // Another key gets no share of the cached token.
+        var wrongKey = new ChinaUMSPayChannel { Host = _gateway.BaseUrl };
+        wrongKey.InitApp(AppId, "wrong-key");
+        Assert.Equal("1000", (await wrongKey.QueryPayAsync(new QueryPayInputDto { merchantCode = Mid, terminalCode = Tid, merchantOrderId = "none" })).errCode);
+
+        // No server answers: the network error itself comes out, with a cached token and on the token request.
+        var offline = new ChinaUMSPayChannel { Host = "http://127.0.0.1:1" };
+        offline.InitApp(AppId, AppKey);
+        await Assert.ThrowsAsync<WebException>(() => offline.QueryPayAsync(new QueryPayInputDto { merchantCode = Mid, terminalCode = Tid, merchantOrderId = "none" }));
+        offline.InitApp("offline-app", AppKey);
+        Assert.IsType<WebException>((await Assert.ThrowsAsync<AggregateException>(() => offline.QueryPayAsync(new QueryPayInputDto { merchantCode = Mid, terminalCode = Tid, merchantOrderId = "none" }))).InnerException);
     }
 
     [Fact]

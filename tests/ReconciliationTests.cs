@@ -19,6 +19,7 @@ public class ReconciliationTests
         Username = "recon",
         Password = "recon-pass",
         RemoteDirectory = directory,
+        HostKeyFingerprint = File.ReadAllText("/var/lib/recon-sshd/host_key.fingerprint").Trim(),
     };
 
     [Fact]
@@ -41,6 +42,9 @@ public class ReconciliationTests
         Assert.Equal("8.00", transactions[1].Amount);
         Assert.Equal("门店", transactions[0].MerchantName);
         Assert.Equal(("PF1", "3.00", "0"), (profits[0].ProfitOrderId, profits[0].ProfitAmount, profits[0].ProfitCategory));
+        var otherHostKey = Options();
+        otherHostKey.HostKeyFingerprint = "SHA256:ohD8VZEXGWo6Ez8GSEJQ9WpafgLFsOfLOtGGQCQo6Og";
+        await Assert.ThrowsAnyAsync<Renci.SshNet.Common.SshException>(() => new SftpReconciliationDownloader(otherHostKey, () => new SftpClientAdapter(otherHostKey)).DownloadTransactionAsync(programId, "20261214"));
     }
 
     [Fact]

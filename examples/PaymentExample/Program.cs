@@ -1,5 +1,5 @@
 // The library as a caller uses it, against the stand-ins (see the README):
-// dotnet run --project examples/PaymentExample -- [gatewayUrl] [sftpHost] [sftpPort] [sftpUser] [sftpPassword] [sftpDirectory]
+// dotnet run --project examples/PaymentExample -- [gatewayUrl] [sftpHost] [sftpPort] [sftpUser] [sftpPassword] [sftpDirectory] [sftpHostKeyFingerprint]
 using ELROLIN.Payment.Models;
 using ELROLIN.Payment.PayChannel;
 using ELROLIN.Payment.PaymentSdk;
@@ -20,6 +20,8 @@ var provider = new ServiceCollection()
         Username = Arg(3, "recon"),
         Password = Arg(4, "recon-pass"),
         RemoteDirectory = Arg(5, "/srv/reconciliation"),
+        // stubs/sftp/start.sh writes the local sshd's fingerprint to this file.
+        HostKeyFingerprint = args.Length > 6 ? args[6] : File.ReadAllText("/var/lib/recon-sshd/host_key.fingerprint").Trim(),
     })
     .BuildServiceProvider();
 

@@ -75,8 +75,9 @@ namespace ELROLIN.Payment.PayChannel
 
             // A cached token is reused only while it is unexpired and no forced refresh was asked
             // for. A forced refresh or an expired or missing entry fetches a new token and
-            // overwrites the cache entry for the same key.
-            if (!isForceRefresh && _dicTokenResponse.TryGetValue(cf.Version, out TokenResponse response))
+            // overwrites the cache entry for the same key. Each app and key has its own entry.
+            string cacheKey = cf.Version + "/" + _appId + "/" + _appKey;
+            if (!isForceRefresh && _dicTokenResponse.TryGetValue(cacheKey, out TokenResponse response))
             {
                 // The token is valid from effectTime for timeout seconds. With effectTime 10:00:00
                 // and timeout 3600, it is reused until 11:00:00.
@@ -87,14 +88,14 @@ namespace ELROLIN.Payment.PayChannel
                 else
                 {
                     response = TokenUtils.getToken(context);
-                    _dicTokenResponse.AddOrUpdate(cf.Version, response, (ver, orign) => response);
+                    _dicTokenResponse.AddOrUpdate(cacheKey, response, (ver, orign) => response);
                     context.CurrentToken = response;
                 }
             }
             else
             {
                 response = TokenUtils.getToken(context);
-                _dicTokenResponse.AddOrUpdate(cf.Version, response, (ver, orign) => response);
+                _dicTokenResponse.AddOrUpdate(cacheKey, response, (ver, orign) => response);
                 context.CurrentToken = response;
             }            
 

@@ -246,13 +246,14 @@ namespace ELROLIN.Payment.PayChannel
             {
                 outputDto.errCode = PaymentDefines.ERR_CODE_PROCESSING;
             }
-            else if (resp.IsSuccess)
+            else if (resp.IsSuccess && resp.RefundStatus == PaymentSdk.Enums.RefundStatus.Success)
             {
                 outputDto.errCode = PaymentDefines.ERR_CODE_SUCCESS;
             }
             else
             {
-                outputDto.errCode = resp.ResultCode;
+                // A call that went through but whose refund did not succeed is reported as FAIL.
+                outputDto.errCode = resp.IsSuccess ? PaymentDefines.STATUS_FAIL : resp.ResultCode;
                 outputDto.errInfo = resp.ErrorMsg;
             }
 

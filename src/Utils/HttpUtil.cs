@@ -52,11 +52,13 @@ namespace ELROLIN.Payment.Utils
                     return Encoding.UTF8.GetString(result);
                 }
             }
-            catch (WebException err)
+            catch (WebException err) when (err.Response != null)
             {
                 // Error statuses return the server's body as a normal result instead of throwing,
-                // so callers must tell errors apart by content.
-                return await new StreamReader(err.Response.GetResponseStream()).ReadToEndAsync();
+                // so callers must tell errors apart by content. A failure without a response
+                // (timeout, refused connection) is thrown as it is.
+                using (StreamReader sr = new StreamReader(err.Response.GetResponseStream()))
+                    return await sr.ReadToEndAsync();
             }
         }
 
@@ -94,7 +96,7 @@ namespace ELROLIN.Payment.Utils
                     context.Response = ret;
                     return ret;
                 }
-                catch (WebException err)
+                catch (WebException err) when (err.Response != null)
                 {
                     // On error the body is returned but context.Response keeps its previous value.
                     using (StreamReader sr = new StreamReader(err.Response.GetResponseStream()))
@@ -131,7 +133,7 @@ namespace ELROLIN.Payment.Utils
                     context.Response = ret;
                     return ret;
                 }
-                catch (WebException err)
+                catch (WebException err) when (err.Response != null)
                 {
                     using (StreamReader sr = new StreamReader(err.Response.GetResponseStream()))
                         return await sr.ReadToEndAsync();

@@ -37,11 +37,12 @@ namespace ELROLIN.Payment.Utils
                 return context.CurrentToken;
 
             // At most TokenAcquireReties attempts with 200 ms between them and no pause after the
-            // last; a value of 0 or less makes no attempt and returns null.
+            // last; a reply without an access token is tried again, and a value of 0 or less makes
+            // no attempt and returns null.
             while (cnt++ < configBean.TokenAcquireReties)
             {
                 tokenObj = acquireAccessToken(context);
-                if (tokenObj != null)
+                if (!string.IsNullOrEmpty(tokenObj?.accessToken))
                     break;
 
                 if (cnt >= configBean.TokenAcquireReties)

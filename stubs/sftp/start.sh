@@ -27,6 +27,8 @@ chmod 755 "$DIR"
 chmod 644 "$DIR"/*.csv
 
 [ -f "$STATE/host_key" ] || ssh-keygen -q -t ed25519 -N '' -f "$STATE/host_key"
+# The host key's fingerprint, for SftpOptions.HostKeyFingerprint.
+ssh-keygen -lf "$STATE/host_key.pub" | cut -d' ' -f2 > "$STATE/host_key.fingerprint"
 cat > "$STATE/sshd_config" <<CONF
 ListenAddress $HOST
 Port $PORT
@@ -48,4 +50,4 @@ if ! ss -ltn "sport = :$PORT" | grep -q ":$PORT"; then
   done
 fi
 
-echo "SFTP: host=$HOST port=$PORT user=$SFTP_USER password=$SFTP_PASSWORD directory=$DIR"
+echo "SFTP: host=$HOST port=$PORT user=$SFTP_USER password=$SFTP_PASSWORD directory=$DIR host key=$(cat "$STATE/host_key.fingerprint")"

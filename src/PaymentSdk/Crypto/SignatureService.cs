@@ -25,7 +25,7 @@ public sealed class SignatureService : ISignatureService
 
         sb.Append("&key=").Append(key);
 
-        return ToHexString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(sb.ToString())));
+        return ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(sb.ToString())));
     }
 
     private static string ToHexString(byte[] bytes)

@@ -13,8 +13,10 @@ public sealed class SftpClientAdapter : ISftpClient
     public SftpClientAdapter(SftpOptions options)
     {
         // Password authentication only; the constructor does not connect, so Connect must be
-        // called before OpenRead.
+        // called before OpenRead. Connect trusts only the host key whose fingerprint matches
+        // HostKeyFingerprint.
         _client = new SftpClient(options.Host, options.Port, options.Username, options.Password);
+        _client.HostKeyReceived += (_, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == options.HostKeyFingerprint;
     }
 
     public void Connect() => _client.Connect();
