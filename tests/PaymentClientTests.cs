@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using ELROLIN.Payment.PaymentSdk;
 using ELROLIN.Payment.PaymentSdk.Callbacks;
 using ELROLIN.Payment.PaymentSdk.Client;
@@ -187,15 +189,19 @@ public class PaymentClientTests
     [Fact]
     public async Task Registration_ResolvesServices_AndHttpClientTakesTimeout()
     {
+        // A loopback port that takes the connection and never answers: only the timeout ends the call, well within 10 s.
+        var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
         var provider = new ServiceCollection()
-            .AddPaymentSdk(new PaymentOptions { BaseUrl = _gateway.BaseUrl, ProgramId = GatewayFixture.ProgramId, AppKey = GatewayFixture.AppKey, Timeout = TimeSpan.FromTicks(1) })
+            .AddPaymentSdk(new PaymentOptions { BaseUrl = $"http://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}", ProgramId = GatewayFixture.ProgramId, AppKey = GatewayFixture.AppKey, Timeout = TimeSpan.FromTicks(1) })
             .AddReconciliationDownloader(new SftpOptions { Host = "127.0.0.1" })
             .BuildServiceProvider();
 
         Assert.IsType<CallbackVerifier>(provider.GetRequiredService<ICallbackVerifier>());
         Assert.IsType<SftpReconciliationDownloader>(provider.GetRequiredService<IReconciliationDownloader>());
         var client = provider.GetRequiredService<IPaymentClient>();
-        await Assert.ThrowsAsync<TaskCanceledException>(() => client.QueryAsync(new QueryRequest { OrderId = "x" }));
+        await Assert.ThrowsAsync<TaskCanceledException>(() => client.QueryAsync(new QueryRequest { OrderId = "x" }).WaitAsync(TimeSpan.FromSeconds(10)));
+        silent.Stop();
     }
 
     [Fact]
