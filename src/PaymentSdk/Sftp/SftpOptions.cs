@@ -23,7 +23,7 @@ public sealed class SftpOptions
     [Required]
     public string RemoteDirectory { get; set; } = string.Empty;
 
-    /// <summary>服务器主机密钥的 SHA256 指纹，格式同 ssh-keygen -lf，如 "SHA256:ohD8VZEXGWo6Ez8GSEJQ9WpafgLFsOfLOtGGQCQo6Og"</summary>
+    /// <summary>服务器主机密钥的 SHA256 指纹，格式同 ssh-keygen -lf 的输出（"SHA256:..."）</summary>
     [Required]
     public string HostKeyFingerprint { get; set; } = string.Empty;
 }
