@@ -36,16 +36,8 @@ namespace ELROLIN.Payment.Utils
                 hmac.Initialize();
                 var _sign = hmac.ComputeHash(encoding.GetBytes(signData));
 
-                // Casting to sbyte and back keeps every bit pattern, so the result is the Base64
-                // of the raw 32-byte MAC, 44 characters long.
-                sbyte[] psb = new sbyte[_sign.Length];
-                byte[] by = _sign;
-                for (int i = 0; i < _sign.Length; i++)
-                {
-                    psb[i] = (sbyte)(by[i] <= 127 ? by[i] : by[i] - 256);
-                }
-
-                signResult = Convert.ToBase64String((byte[])(Array)psb);
+                // The Base64 of the raw 32-byte MAC, 44 characters long.
+                signResult = Convert.ToBase64String(_sign);
             }
 
             return signResult;
