@@ -107,8 +107,7 @@ namespace ELROLIN.Payment.Utils
             int seconds = (int)(DateTime.Now - tokenBean.effectTime).TotalSeconds;
             // With timeout 7200 and aheadInterval 300, the token counts as expired after 6900
             // whole seconds.
-            bool retVal = seconds > tokenBean.timeout - tokenBean.aheadInterval;
-            return retVal;
+            return seconds > tokenBean.timeout - tokenBean.aheadInterval;
         }
 
         /// <summary>

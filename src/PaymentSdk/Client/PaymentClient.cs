@@ -102,9 +102,8 @@ public sealed class PaymentClient : IPaymentClient
         // The HTTP status code is never checked; an error reply surfaces only if its body fails to
         // deserialize.
         using var httpResp = await _httpClient.SendAsync(httpReq, cancellationToken).ConfigureAwait(false);
-        var encoding = System.Text.Encoding.UTF8;
         var bytes = await httpResp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-        var responseJson = encoding.GetString(bytes);
+        var responseJson = System.Text.Encoding.UTF8.GetString(bytes);
 
         TResponse result;
         try
