@@ -263,9 +263,9 @@ namespace ELROLIN.Payment.PayChannel
             // The order of these checks matters. A non-"00" queryResCode is the business answer to
             // the query, so errCode is set to "00" so that callers treat the call itself as
             // successful. The checks below are then skipped.
-            if (!string.IsNullOrEmpty(output.queryResCode) && !"00".Equals(output.queryResCode))
+            if (!string.IsNullOrEmpty(output.queryResCode) && !PaymentDefines.QUERY_RES_CODE_SUCCESS.Equals(output.queryResCode))
             {
-                output.errCode = "00";
+                output.errCode = PaymentDefines.ERR_CODE_SUCCESS;
                 // Only an empty queryResInfo is filled, with errInfo, so a description the channel
                 // sent is kept.
                 if (string.IsNullOrEmpty(output.queryResInfo))
@@ -282,15 +282,15 @@ namespace ELROLIN.Payment.PayChannel
                 !string.IsNullOrEmpty(output.errInfo) &&
                 output.errInfo.Contains(CHANNEL_ERRINFO_ORDER_NOT_FOUND))
             {
-                output.errCode = "00";
-                output.queryResCode = "5";
+                output.errCode = PaymentDefines.ERR_CODE_SUCCESS;
+                output.queryResCode = PaymentDefines.QUERY_RES_CODE_FAIL;
                 output.queryResInfo = output.errInfo;
                 return;
             }
 
             // Only a successful call with queryResCode "00" sets the refund and trade status
             // fields. Every other response keeps the status values it was deserialized with.
-            if ("00".Equals(output.errCode) && "00".Equals(output.queryResCode))
+            if (PaymentDefines.ERR_CODE_SUCCESS.Equals(output.errCode) && PaymentDefines.QUERY_RES_CODE_SUCCESS.Equals(output.queryResCode))
             {
                 output.refundStatus = "SUCCESS";
                 output.status = "TRADE_SUCCESS";
